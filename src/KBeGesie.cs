@@ -51,7 +51,7 @@ namespace KBeGesieBD
         /// <summary>
         /// Rebuilds the channel and replays the last login. Needs an earlier Set_Appserver and
         /// ProgramLogin call, otherwise it passes the stored nulls. A login reply of 1 is raised as
-        /// a COMException carrying the server's error text.
+        /// a COMException carrying the login's error text.
         /// </summary>
         private void InicializaServer()
         {
@@ -103,18 +103,9 @@ namespace KBeGesieBD
             }
             catch (System.TimeoutException timeoutException)
             {
-                // Timeouts also reconnect and resend here, while most other methods only report
-                // them.
-                this.InicializaServer();
-                object conversion = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (conversion == null)
-                {
-                    return System.DBNull.Value;
-                }
-                else
-                {
-                    return conversion;
-                }
+                // A timed-out update may already have been applied, so it is reported and not
+                // sent again.
+                throw new System.Runtime.InteropServices.COMException(timeoutException.GetType().FullName + Message);
             }
             catch (System.Exception generalException)
             {
@@ -228,8 +219,7 @@ namespace KBeGesieBD
           }
           catch (System.TimeoutException t)
           {
-              // Unlike AS_GetRecords and AS_ApplyUpdates, a timeout here is reported without
-              // reconnecting.
+              // Unlike AS_GetRecords, a timeout here is reported without reconnecting.
               throw new System.Runtime.InteropServices.COMException(t.GetType().FullName + Message);
 
           }
@@ -386,18 +376,18 @@ namespace KBeGesieBD
             }
             catch (System.ServiceModel.CommunicationException communcationException)
             {
-                // Connection problems during login are not thrown. They come back as reply 0 with
-                // the message in p_txtError and 0 in p_data_out.
+                // Connection problems during login are not thrown. They come back as reply 1, the
+                // failed login, with the message in p_txtError and 0 in p_data_out.
                 p_data_out = 0;
                 p_txtError = communcationException.Message; 
-                return 0;
+                return 1;
 
             }
             catch (System.TimeoutException timeoutException)
             {
                 p_data_out =0;
                 p_txtError = timeoutException.Message;
-                return 0;
+                return 1;
             }
             catch (System.Exception generalException)
             {
@@ -639,14 +629,10 @@ namespace KBeGesieBD
             pDataOUT = pTemp1;
             return reply;
         }
-        catch (System.TimeoutException)
+        catch (System.TimeoutException timeoutException)
         {
-            this.InicializaServer();
-            object[] pTemp = (object[])pDataIN;
-            Object[] pTemp1;
-            int reply = com.EjecutarSQL(pTemp, out pTemp1, out pStError);
-            pDataOUT = pTemp1;
-            return reply;
+            // A timed-out statement may already have run, so it is reported and not run again.
+            throw new COMException(timeoutException.GetType().FullName + "  " + Message);
         }
         catch (System.Exception generalException)
         {
@@ -656,7 +642,7 @@ namespace KBeGesieBD
 
        /// <summary>
        /// Opens a new channel through ServiceWrapper and keeps the arguments for reconnects. The
-       /// previous channel is replaced without being closed here.
+       /// previous channel is aborted once the new one is open.
        /// </summary>
        public void Set_Appserver(string valueA, string valueB)
 
@@ -665,6 +651,9 @@ namespace KBeGesieBD
            g_valueB = valueB;
 
            KactusDiscovery.ServiceWrapper<IKBeGesieWCF> serviceWrapper = new KactusDiscovery.ServiceWrapper<IKBeGesieWCF>(valueA, valueB);
+
+           if (com != null)
+               ((IClientChannel)com).Abort();
 
            com = serviceWrapper.Channel;
 

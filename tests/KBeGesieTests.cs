@@ -99,13 +99,13 @@ public class KBeGesieTests : IClassFixture<BackendFixture>, IDisposable
     }
 
     [Fact]
-    public void ProgramLogin_ConnectionFailure_IsReplyZeroWithTheMessage()
+    public void ProgramLogin_ConnectionFailure_IsReplyOneWithTheMessage()
     {
         KBeGesie kbe = Connect();
         backend.Restart();
         object dataOut;
         string error;
-        Assert.Equal(0, kbe.ProgramLogin(new object[] { "ana" }, out dataOut, out error));
+        Assert.Equal(1, kbe.ProgramLogin(new object[] { "ana" }, out dataOut, out error));
         Assert.Equal(0, dataOut);
         Assert.False(string.IsNullOrEmpty(error));
     }
@@ -272,11 +272,23 @@ public class KBeGesieTests : IClassFixture<BackendFixture>, IDisposable
         int recsOut;
         object parameters = "a", ownerData = null;
         Assert.Equal("AS_GetRecords(\"P\", -1, 0, \"c\", [\"a\"], null)", kbe.AS_GetRecords("P", -1, out recsOut, 0, "c", ref parameters, ref ownerData));
+    }
+
+    [Fact]
+    public void TimedOutUpdates_AreReportedAndNotSentAgain()
+    {
+        KBeGesie kbe = Connect();
+        backend.Restart();
+        int errorCount;
+        object ownerData = null;
+        Assert.Contains("El tiempo de inactividad",
+            Assert.Throws<COMException>(() => kbe.AS_ApplyUpdates("Clientes", new byte[] { 1 }, 0, out errorCount, ref ownerData)).Message);
+        kbe = Connect();
         backend.Restart();
         object dataOut;
         string error;
-        Assert.Equal(1, kbe.EjecutarSQL(new object[] { "select 1" }, out dataOut, out error));
-        Assert.Equal(new object[] { "select 1" }, dataOut);
+        Assert.Contains("El tiempo de inactividad",
+            Assert.Throws<COMException>(() => kbe.EjecutarSQL(new object[] { "update t" }, out dataOut, out error)).Message);
     }
 
     [Fact]
@@ -284,9 +296,9 @@ public class KBeGesieTests : IClassFixture<BackendFixture>, IDisposable
     {
         KBeGesie kbe = Connect("");
         backend.Restart();
-        object dataOut;
-        string error;
+        int recsOut;
+        object parameters = "a", ownerData = null;
         Assert.Equal("No user was given",
-            Assert.Throws<COMException>(() => kbe.EjecutarSQL(new object[] { "select 1" }, out dataOut, out error)).Message);
+            Assert.Throws<COMException>(() => kbe.AS_GetRecords("P", -1, out recsOut, 0, "c", ref parameters, ref ownerData)).Message);
     }
 }
