@@ -86,7 +86,7 @@ namespace KBeGesieBD
             {
                 throw new COMException(faultExceptionKbe.Message);
             }
-            catch (System.ServiceModel.CommunicationException communcationException)
+            catch (System.ServiceModel.CommunicationException)
             {
                 // After a dropped connection the update is sent once more on a fresh session. A
                 // second failure here is not caught and reaches the caller directly.
@@ -158,14 +158,14 @@ namespace KBeGesieBD
             {
                 throw new System.Runtime.InteropServices.COMException(faultExceptionKbe.Message);
             }
-            catch (System.ServiceModel.CommunicationException communcationException)
+            catch (System.ServiceModel.CommunicationException)
             {
                 this.InicializaServer();
                 object conversion = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref P_TmpParams, ref OwnerData);
                 Params = "";
                 return conversion;
             }
-            catch (System.TimeoutException timeoutException)
+            catch (System.TimeoutException)
             {
                 this.InicializaServer();
                 object conversion = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref P_TmpParams, ref OwnerData);
@@ -212,7 +212,7 @@ namespace KBeGesieBD
           {
               throw new COMException(faultExceptionKbe.Message);
           }
-          catch (System.ServiceModel.CommunicationException c)
+          catch (System.ServiceModel.CommunicationException)
           {
               this.InicializaServer();
               return com.AS_DataRequest(ProviderName, pTemp);
@@ -240,7 +240,7 @@ namespace KBeGesieBD
           {
               throw new COMException(faultExceptionKbe.Message);
           }
-          catch (System.ServiceModel.CommunicationException communcationException)
+          catch (System.ServiceModel.CommunicationException)
           {
               this.InicializaServer();
               return com.AS_GetProviderNames();
@@ -272,7 +272,7 @@ namespace KBeGesieBD
               
               throw new COMException(faultExceptionKbe.Message);
           }
-          catch (System.ServiceModel.CommunicationException communcationException)
+          catch (System.ServiceModel.CommunicationException)
           {
               this.InicializaServer();
               return com.AS_GetParams(ProviderName, ref OwnerData);
@@ -302,7 +302,7 @@ namespace KBeGesieBD
           {
               throw new COMException(faultExceptionKbe.Message);
           }
-          catch (System.ServiceModel.CommunicationException communcationException)
+          catch (System.ServiceModel.CommunicationException)
           {
               this.InicializaServer();
               return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
@@ -330,10 +330,10 @@ namespace KBeGesieBD
           {
                throw new COMException(faultExceptionKbe.Message);
           }
-          catch (System.ServiceModel.CommunicationException communcationException)
+          catch (System.ServiceModel.CommunicationException communicationException)
           {
                // A communication failure is only reported here and no reconnect is attempted.
-               throw new System.Runtime.InteropServices.COMException(communcationException.Message);
+               throw new System.Runtime.InteropServices.COMException(communicationException.Message);
           }
           catch (System.TimeoutException timeoutException)
           {
@@ -374,12 +374,12 @@ namespace KBeGesieBD
             {
                 throw new COMException(faultExceptionKbe.Message);
             }
-            catch (System.ServiceModel.CommunicationException communcationException)
+            catch (System.ServiceModel.CommunicationException communicationException)
             {
                 // Connection problems during login are not thrown. They come back as reply 1, the
                 // failed login, with the message in p_txtError and 0 in p_data_out.
                 p_data_out = 0;
-                p_txtError = communcationException.Message; 
+                p_txtError = communicationException.Message; 
                 return 1;
 
             }
@@ -431,10 +431,10 @@ namespace KBeGesieBD
         {
             throw new COMException(faultExceptionKbe.Message);
         }
-        catch (System.ServiceModel.CommunicationException communcationException)
+        catch (System.ServiceModel.CommunicationException communicationException)
         {
             // Generic reports communication failures without reconnecting.
-            throw new COMException(communcationException.GetType().FullName  + Message);
+            throw new COMException(communicationException.GetType().FullName  + Message);
         }
         catch (System.TimeoutException timeoutException)
         {
@@ -459,9 +459,9 @@ namespace KBeGesieBD
         {
             throw new COMException(faultExceptionKbe.Message);
         }
-        catch (System.ServiceModel.CommunicationException communcationException)
+        catch (System.ServiceModel.CommunicationException communicationException)
         {
-             throw new COMException(communcationException.GetType().FullName + "  " + Message);
+             throw new COMException(communicationException.GetType().FullName + "  " + Message);
         }
         catch (System.TimeoutException timeoutException)
         {
@@ -485,9 +485,9 @@ namespace KBeGesieBD
         {
             throw new COMException(faultExceptionKbe.Message);
         }
-        catch (System.ServiceModel.CommunicationException communcationException)
+        catch (System.ServiceModel.CommunicationException communicationException)
         {
-             throw new COMException(communcationException.GetType().FullName + "  " + Message);
+             throw new COMException(communicationException.GetType().FullName + "  " + Message);
         }
         catch (System.TimeoutException timeoutException)
         {
@@ -515,9 +515,9 @@ namespace KBeGesieBD
         {
             throw new COMException(faultExceptionKbe.Message);
         }
-        catch (System.ServiceModel.CommunicationException communcationException)
+        catch (System.ServiceModel.CommunicationException communicationException)
         {
-             throw new COMException(communcationException.GetType().FullName + "  " + Message);
+             throw new COMException(communicationException.GetType().FullName + "  " + Message);
         }
         catch (System.TimeoutException timeoutException)
         {
@@ -547,10 +547,10 @@ namespace KBeGesieBD
         {
             throw new COMException(faultExceptionKbe.Message);
         }
-        catch (System.ServiceModel.CommunicationException communcationException)
+        catch (System.ServiceModel.CommunicationException communicationException)
         {
          
-             throw new COMException(communcationException.GetType().FullName + "  " + Message);
+             throw new COMException(communicationException.GetType().FullName + "  " + Message);
         }
         catch (System.TimeoutException timeoutException)
         {
@@ -580,10 +580,10 @@ namespace KBeGesieBD
         {
             throw new COMException(faultExceptionKbe.Message);
         }
-        catch (System.ServiceModel.CommunicationException communcationException)
+        catch (System.ServiceModel.CommunicationException communicationException)
         {
         
-             throw new COMException(communcationException.GetType().FullName + "  " + Message);
+             throw new COMException(communicationException.GetType().FullName + "  " + Message);
         }
         catch (System.TimeoutException timeoutException)
         {
