@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
-using System.Security;
 using Midas;
 using KBeGesieBD.ServiceReference;
 using KactusDiscovery;
@@ -131,7 +130,7 @@ namespace KBeGesieBD
 
             // The contract requires object[]. A COM array is passed as it is, and any single value
             // is wrapped in a one-element array.
-            if (Params is Object[] && !(Params is System.DBNull)) 
+            if (Params is Object[])
               {
                   P_TmpParams = (object[])Params;
 
@@ -139,7 +138,7 @@ namespace KBeGesieBD
             else
                 {
                     P_TmpParams = new Object[1];
-                    P_TmpParams[0] = (Object)Params;
+                    P_TmpParams[0] = Params;
                       	
                 }
 
@@ -408,7 +407,7 @@ namespace KBeGesieBD
         // DBNull is sent as a one-element array holding "".
         if (pDataIN is System.DBNull)
         {
-            pData_Temp = new Object[1]; ;
+            pData_Temp = new Object[1];
             pData_Temp[0] = "";
         }
         else
@@ -536,11 +535,7 @@ namespace KBeGesieBD
 
             // A non-array argument fails this cast and is reported as a COMException through the
             // general catch.
-            Object[] plData0 = (object[])pDataIN;
-
-            int reply = com.GenerarRMT(plData0);
-
-            return reply;
+            return com.GenerarRMT((object[])pDataIN);
         }
 
         catch (System.ServiceModel.FaultException faultExceptionKbe)
@@ -572,8 +567,7 @@ namespace KBeGesieBD
         try
         {
 
-            Object[] plData0 = (object[])pDataIN;
-            com.AsignaEmpresa(plData0);
+            com.AsignaEmpresa((object[])pDataIN);
         }
 
         catch (System.ServiceModel.FaultException faultExceptionKbe)
@@ -678,7 +672,7 @@ namespace KBeGesieBD
                  {
                    // The cast assumes the channel from ServiceWrapper also implements
                    // IClientChannel, as WCF channel proxies do.
-                   if ((((IClientChannel)com).State == CommunicationState.Faulted))
+                   if (((IClientChannel)com).State == CommunicationState.Faulted)
                     {
                         ((IClientChannel)com).Abort();
                     }
