@@ -70,15 +70,15 @@ namespace KBeGesieBD
 
                 // A null result becomes DBNull, so the COM caller gets a Variant Null instead of
                 // an empty reference.
-                object conversion = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                object result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
 
-                if (conversion == null)
+                if (result == null)
                 {
                     return System.DBNull.Value;
                 }
                 else
                 {
-                    return conversion;
+                    return result;
                 }
             }
             catch (System.ServiceModel.FaultException faultExceptionKbe)
@@ -90,14 +90,14 @@ namespace KBeGesieBD
                 // After a dropped connection the update is sent once more on a fresh session. A
                 // second failure here is not caught and reaches the caller directly.
                 this.InicializaServer();
-                object conversion = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (conversion == null)
+                object result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                if (result == null)
                 {
                     return System.DBNull.Value;
                 }
                 else
                 {
-                    return conversion;
+                    return result;
                 }
             }
             catch (System.TimeoutException timeoutException)
@@ -145,13 +145,13 @@ namespace KBeGesieBD
             try
             {
 
-                object conversion = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref P_TmpParams, ref OwnerData);
+                object result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref P_TmpParams, ref OwnerData);
 
                 // The caller's Params is always reset to "" after a successful call; values the
                 // service returns through the ref array are not copied back.
                 Params = "";
 
-                return conversion;
+                return result;
             }
             catch (System.ServiceModel.FaultException faultExceptionKbe)
             {
@@ -160,16 +160,16 @@ namespace KBeGesieBD
             catch (System.ServiceModel.CommunicationException)
             {
                 this.InicializaServer();
-                object conversion = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref P_TmpParams, ref OwnerData);
+                object result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref P_TmpParams, ref OwnerData);
                 Params = "";
-                return conversion;
+                return result;
             }
             catch (System.TimeoutException)
             {
                 this.InicializaServer();
-                object conversion = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref P_TmpParams, ref OwnerData);
+                object result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref P_TmpParams, ref OwnerData);
                 Params = "";
-                return conversion;
+                return result;
 
             }
             catch (System.Exception generalException)
