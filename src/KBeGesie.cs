@@ -39,8 +39,8 @@ namespace KBeGesieBD
         /// Connection arguments kept by Set_Appserver so InicializaServer can rebuild the channel
         /// with the same values.
         /// </summary>
-        private  string g_valueA;
-        private  string g_valueB;
+        private  string g_host;
+        private  string g_port;
 
 
         public KBeGesie()
@@ -56,7 +56,7 @@ namespace KBeGesieBD
         {
             // The channel must be rebuilt before the login, since a faulted channel cannot be
             // reused.
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror)== 1)
              throw new COMException(g_Txterror);
         }
@@ -641,8 +641,8 @@ namespace KBeGesieBD
        public void Set_Appserver(string valueA, string valueB)
 
         {
-           g_valueA = valueA;    
-           g_valueB = valueB;
+           g_host = valueA;    
+           g_port = valueB;
 
            KactusDiscovery.ServiceWrapper<IKBeGesieWCF> serviceWrapper = new KactusDiscovery.ServiceWrapper<IKBeGesieWCF>(valueA, valueB);
 
